@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using metrOWE.Data;
+using metrOWE.Tile;
+using Microsoft.Phone.Marketplace;
+
+namespace metrOWE.Phone
+{
+    public sealed class PhoneState
+    {
+        private LicenseInformation _license;
+        /// <summary>
+        /// Null until first read; the licence is queried once and then cached.
+        /// </summary>
+        private bool? _isTrial = null;
+
+        public double CurrentBalance { get; private set; }
+        public EventHandler OnBalanceUpdate { get; set; }
+
+        public static int MaxTrialEntries = 2;
+
+        public bool IsTrial
+        {
+            get
+            {
+                if (!_isTrial.HasValue)
+                {
+                    if (_license == null)
+                        _license = new LicenseInformation();
+
+                    _isTrial = _license.IsTrial();
+                }
+
+                return _isTrial.Value;
+            }
+        }
+
+        private static readonly PhoneState instance = new PhoneState();
+
+        /// <summary>
+        /// The first balance and tile refresh start as soon as the singleton is created.
+        /// </summary>
+        private PhoneState() 
+        {
+            UpdateBalance(true);
+        }
+
+        /// <summary>
+        /// On failure, retries up to two more times (three tries in all), then rethrows the last
+        /// exception.
+        /// </summary>
+        public void createDbIfEmpty(int attempts = 0)
+        {
+            try
+            {
+                using (DBContext db = new DBContext())
+                {
+                    if (!db.DatabaseExists())
+                        db.CreateDatabase();
+                }
+            }
+            catch (Exception e)
+            {
+                if (attempts < 2)
+                    createDbIfEmpty(attempts + 1);
+                else
+                    throw;
+            }
+        }
+
+        public DBContext GetDB()
+        {
+            DBContext db = new DBContext();
+            return db;
+
+        }
+
+        /// <summary>
+        /// Async void: callers cannot await it, and the work runs on a worker thread.
+        /// </summary>
+        public async void UpdateBalance(bool notify = true)
+        {
+            var orignalBalance = this.CurrentBalance;
+            await TaskEx.Run(() =>
+            {
+                using (DBContext db = new DBContext())
+                {
+                    var entries = db.Entries.ToList();
+                    
+                    // Amounts are signed, so the total is the net balance across everyone.
+                    var sum = entries.Sum(entry => entry.Amount);
+
+                    // Rounded to cents, e.g. 10.005 + 2.1 gives 12.11 (or 12.1, given binary
+                    // rounding).
+                    this.CurrentBalance = Math.Round(sum, 2);
+
+                    // Only positive entries count here, grouped per person and ordered by their
+                    // total, largest first.
+                    var query = from entry in entries
+                                where entry.Amount > 0
+                                group entry by entry.PersonID into personGroup
+                                orderby personGroup.Sum(entry => entry.Amount) descending
+                                select new { Person = personGroup.FirstOrDefault().Person, Balance = personGroup.Sum(entry => entry.Amount) };
+                    
+                    var topPeeps = new List<KeyValuePair<String, double>>();
+                    // Only as many people as the tile has room for.
+                    foreach(var person in query.Take((int)TileGenerator.TotalPeople))
+                    {
+                        topPeeps.Add(new KeyValuePair<String, double>(person.Person.DisplayName, person.Balance));
+                    }
+
+                    // A tile failure is swallowed so the balance event is still raised.
+                    try
+                    {
+                        TileGenerator.Generate(CurrentBalance, topPeeps);
+                    }
+                    catch { }
+
+                    // Raised on the worker thread, so handlers must marshal UI work themselves.
+                    OnBalanceUpdate(this, new EventArgs());
+                }
+            });
+        }
+
+        public static PhoneState Instance
+        {
+            get
+            {
+                return instance;
+            }
+        }
+    }
+}

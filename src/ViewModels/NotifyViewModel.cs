@@ -1,0 +1,32 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using System.ComponentModel;
+using metrOWE.Helpers;
+
+namespace metrOWE.ViewModels
+{
+    public class NotifyViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The event is raised through SafeDispatch so that bindings get it on the UI thread even
+        /// when the property is set from a background thread.
+        /// </summary>
+        protected void NotifyPropertyChanged(String info)
+        {
+            Action call = null;
+
+            if (PropertyChanged != null)
+            {
+                // The handler is read again when the delegate runs, not when it is queued.
+                if(call == null) call = delegate { PropertyChanged(this, new PropertyChangedEventArgs(info)); };
+
+                DispatcherHelper.SafeDispatch(call);
+            }
+        }
+    }
+}
