@@ -4,14 +4,12 @@ using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using metrOWE.ViewModels;
-using metrOWE.Resources;
 using metrOWE.Phone;
 using Coding4Fun.Phone.Controls;
 using Microsoft.Phone.Tasks;
 using metrOWE.Animations;
 using metrOWE.Helpers;
 using metrOWE.Email;
-using metrOWE.Phone.Storage;
 using AppEvents;
 using System.Windows.Navigation;
 
@@ -33,11 +31,42 @@ namespace metrOWE
         public MainPage()
         {
             InitializeComponent();
+
+            this.Loaded += MainPage_Loaded;
+
             _model = new MainViewModel(this);
             DataContext = _model;
+
+            // Both events reload the page's lists.
+            AppEventsClient.Current.On("entry-added", updatePendingEntryList);
+            AppEventsClient.Current.On("entry-marked-as-complete", updatePendingEntryList);
+            // The upgrade panel starts from the trial state and is hidden once the license is
+            // approved.
+            AppEventsClient.Current.On("license-approved", (data) => ShowUpgradePanel = false);
+
+            ShowUpgradePanel = PhoneState.Instance.IsTrial;
         }
 
         #endregion
+
+        #region helper methods
+
+        private bool ShowUpgradePanel
+        {
+            set { upgradePanel.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
+        private void updatePendingEntryList(AppEventData data)
+        {
+            _model.LoadData();
+        }
+
+        #endregion
+
+        private void MainPage_Loaded(object sender, RoutedEventArgs e)
+        {
+
+        }
 
         #region Events
         /// <summary>
@@ -190,6 +219,18 @@ namespace metrOWE
                 )App.Current.RootVisual).Content;
             TransitionService.SetNavigationOutTransition(page, navOutTransition);
             TransitionService.SetNavigationInTransition(page, navInTransition);
+        }
+
+        private void upgrade_Click(object sender, RoutedEventArgs e)
+        {
+            // A null ContentIdentifier opens the store page of this app.
+            MarketplaceDetailTask task = new MarketplaceDetailTask()
+            {
+                ContentIdentifier = null,
+                ContentType = MarketplaceContentType.Applications
+            };
+
+            task.Show();
         }
 
         private void about_Click(object sender, EventArgs e){

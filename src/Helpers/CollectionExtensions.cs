@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
-using Microsoft.Phone.Info;
 using Microsoft.Phone.Marketplace;
 
 namespace metrOWE.Helpers

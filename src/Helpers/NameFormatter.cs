@@ -10,7 +10,7 @@ namespace metrOWE.Helpers
         /// "Ann Marie Lee" gives "Ann L.". A single word comes back unchanged. It splits on single
         /// spaces only, and name must not be null.
         /// </summary>
-        public static String ShortName(String name)
+        public static String ShortName(this String name)
         {
             var nameParts = name.Split(' ');
             if (nameParts == null || nameParts.Count() <= 1)

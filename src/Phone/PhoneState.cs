@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using metrOWE.Data;
 using metrOWE.Tile;
 using Microsoft.Phone.Marketplace;
@@ -39,11 +40,10 @@ namespace metrOWE.Phone
         private static readonly PhoneState instance = new PhoneState();
 
         /// <summary>
-        /// The first balance and tile refresh start as soon as the singleton is created.
+        /// The first balance and tile refresh start once the database exists (createDbIfEmpty).
         /// </summary>
         private PhoneState() 
         {
-            UpdateBalance(true);
         }
 
         /// <summary>
@@ -59,6 +59,7 @@ namespace metrOWE.Phone
                     if (!db.DatabaseExists())
                         db.CreateDatabase();
                 }
+                UpdateBalance(true);
             }
             catch (Exception e)
             {
@@ -118,7 +119,8 @@ namespace metrOWE.Phone
                     catch { }
 
                     // Raised on the worker thread, so handlers must marshal UI work themselves.
-                    OnBalanceUpdate(this, new EventArgs());
+                    if (OnBalanceUpdate != null)
+                        OnBalanceUpdate(this, new EventArgs());
                 }
             });
         }

@@ -30,6 +30,11 @@ namespace metrOWE.Tile
         static FontFamily _regularFont = new FontFamily("Segoe WP");
         static FontFamily _boldFont = new FontFamily("Segoe WP Bold");
 
+        /// <summary>
+        /// How many people the back of the tile has rows for.
+        /// </summary>
+        public static double TotalPeople = 3;
+
         public static void Generate(double balance, List<KeyValuePair<string, double>> topPeople)
         {
             // The first entry of ActiveTiles is the app's main tile. If there is none, there is

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Windows;

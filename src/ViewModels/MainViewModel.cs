@@ -3,11 +3,11 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Microsoft.Phone.Controls;
-using metrOWE.Resources;
 using metrOWE.Data;
 using metrOWE.Data.Model;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using metrOWE.Helpers;
 
 namespace metrOWE.ViewModels
 {
@@ -81,6 +81,26 @@ namespace metrOWE.ViewModels
 			// The database query runs off the UI thread so the busy indicator stays responsive.
 			await TaskEx.Run(()=>this.loadFromDB());
 			EndLoader ();
+		}
+
+		/// <summary>
+		/// Entries holds the open entries, newest first; GroupedEntries holds every person, by
+		/// display name, with that person's open entries.
+		/// </summary>
+		private void loadFromDB()
+		{
+			using (var db = State.GetDB())
+			{
+				var open = (from e in db.Entries
+				            where !e.IsCompleted
+				            orderby e.CreatedDate descending
+				            select e).ToList();
+
+				Entries = open.Select(e => new EntryInfoViewModel(e, PositiveBrush, NegativeBrush)).ToObservableCollection();
+				GroupedEntries = (from p in db.People
+				                  orderby p.DisplayName
+				                  select new PersonGroupedEntriesViewModel(p, open.Where(e => e.PersonID == p.PersonID).ToList(), PositiveBrush, NegativeBrush)).ToObservableCollection();
+			}
 		}
 
 		public async Task MarkEntryAsPaid(int entryId)

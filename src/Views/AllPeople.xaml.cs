@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using System.Windows.Navigation;
-using metrOWE.Resources;
 using metrOWE.ViewModels;
 
 namespace metrOWE.Views
