@@ -87,22 +87,24 @@ namespace metrOWE.Phone
             {
                 using (DBContext db = new DBContext())
                 {
-                    var entries = db.Entries.ToList();
+                    var entries = db.Entries.Where(entry => !entry.IsCompleted).ToList();
                     
-                    // Amounts are signed, so the total is the net balance across everyone.
-                    var sum = entries.Sum(entry => entry.Amount);
+                    // Amounts are stored positive: lent entries count positive and borrowed
+                    // (IsOwed) ones negative, so the total is the net balance across everyone.
+                    var sum = entries.Sum(entry => entry.Amount * (entry.IsOwed ? -1 : 1));
 
                     // Rounded to cents, e.g. 10.005 + 2.1 gives 12.11 (or 12.1, given binary
                     // rounding).
                     this.CurrentBalance = Math.Round(sum, 2);
 
-                    // Only positive entries count here, grouped per person and ordered by their
-                    // total, largest first.
+                    // Only people whose open entries add up to a positive total count here,
+                    // ordered by their total, largest first.
                     var query = from entry in entries
-                                where entry.Amount > 0
                                 group entry by entry.PersonID into personGroup
-                                orderby personGroup.Sum(entry => entry.Amount) descending
-                                select new { Person = personGroup.FirstOrDefault().Person, Balance = personGroup.Sum(entry => entry.Amount) };
+                                let balance = personGroup.Sum(entry => entry.Amount * (entry.IsOwed ? -1 : 1))
+                                where balance > 0
+                                orderby balance descending
+                                select new { Person = personGroup.FirstOrDefault().Person, Balance = balance };
                     
                     var topPeeps = new List<KeyValuePair<String, double>>();
                     // Only as many people as the tile has room for.

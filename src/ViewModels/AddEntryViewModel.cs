@@ -173,7 +173,7 @@ namespace metrOWE.ViewModels
 
             await TaskEx.Run(() =>
                                {
-                                   if (!Contacts.Any(c => c.GetHashCode() == contact.GetHashCode()))
+                                   if (!Contacts.Any(c => c.Contact.GetHashCode() == contact.GetHashCode()))
                                    {
                                        // The add is marshalled to the UI thread because the
                                        // collection is bound to the page.
