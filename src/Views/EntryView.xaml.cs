@@ -43,8 +43,10 @@ namespace metrOWE.Views
                 }
                 catch (ArgumentNullException)
                 {
-                    // An ArgumentNullException from loading sends the user back to the main page.
+                    // An ArgumentNullException from loading sends the user back to the main page,
+                    // with no entry to show here.
                     NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+                    return;
                 }
 
                 // Completed entries show no app bar, so they cannot be paid, deleted or emailed
@@ -78,12 +80,13 @@ namespace metrOWE.Views
             toast.Show();
         }
 
-        private void deleteEntry_Click(object sender, EventArgs e)
+        private async void deleteEntry_Click(object sender, EventArgs e)
         {
             if (MessageBox.Show("", "Delete Entry?", MessageBoxButton.OKCancel) ==
                 MessageBoxResult.OK)
             {
-               _model.Delete();
+               // Awaited so the main page does not load the entry before it is gone.
+               await _model.Delete();
                 NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
             }
         }
