@@ -50,7 +50,7 @@ namespace StandIn
 
         internal static void Show(string line)
         {
-            line = line.Replace("\r\n", "\\n");
+            line = line.Replace("\r\n", "\n").Replace("\n", "\\n");
             lock (Screen)
                 Screen.Add(line);
             Console.WriteLine(line);
