@@ -45,11 +45,6 @@ namespace System.Data.Linq
     {
         private readonly List<TEntity> _entities = new List<TEntity>();
 
-        public int Count
-        {
-            get { return _entities.Count; }
-        }
-
         public void Assign(IEnumerable<TEntity> entitySource)
         {
             var entities = entitySource.ToList();
@@ -357,14 +352,13 @@ namespace System.Data.Linq
                 EntityMap map;
                 if (_maps.TryGetValue(type, out map))
                     return map;
-                var table = type.GetCustomAttribute<TableAttribute>();
-                map = new EntityMap { Name = table == null || table.Name == null ? type.Name : table.Name };
+                map = new EntityMap { Name = type.Name };
                 foreach (var property in type.GetProperties())
                 {
                     var column = property.GetCustomAttribute<ColumnAttribute>();
                     if (column != null)
                     {
-                        var columnMap = new ColumnMap { Property = property, Name = column.Name ?? property.Name, IsDbGenerated = column.IsDbGenerated };
+                        var columnMap = new ColumnMap { Property = property, Name = property.Name, IsDbGenerated = column.IsDbGenerated };
                         map.Columns.Add(columnMap);
                         if (column.IsPrimaryKey)
                             map.Key = columnMap;

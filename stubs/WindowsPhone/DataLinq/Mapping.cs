@@ -7,22 +7,17 @@ namespace System.Data.Linq.Mapping
     public enum AutoSync
     {
         Default,
-        Always,
-        Never,
-        OnInsert,
-        OnUpdate
+        OnInsert
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class TableAttribute : Attribute
     {
-        public string Name { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class ColumnAttribute : Attribute
     {
-        public string Name { get; set; }
         public bool IsPrimaryKey { get; set; }
         public bool IsDbGenerated { get; set; }
         public string DbType { get; set; }

@@ -10,8 +10,7 @@ namespace Microsoft.Phone.Tasks
 {
     public enum MarketplaceContentType
     {
-        Applications = 1,
-        Music = 2
+        Applications = 1
     }
 
     public class EmailComposeTask
@@ -51,9 +50,6 @@ namespace Microsoft.Phone.UserData
     public enum FilterKind
     {
         None,
-        PinnedToStart,
-        EmailAddress,
-        PhoneNumber,
         DisplayName
     }
 
@@ -106,16 +102,12 @@ namespace Microsoft.Phone.UserData
 
     public class ContactsSearchEventArgs : EventArgs
     {
-        public ContactsSearchEventArgs(IEnumerable<Contact> results, string filter, object state)
+        public ContactsSearchEventArgs(IEnumerable<Contact> results)
         {
             Results = results;
-            Filter = filter;
-            State = state;
         }
 
         public IEnumerable<Contact> Results { get; private set; }
-        public string Filter { get; private set; }
-        public object State { get; private set; }
     }
 
     public class Contacts
@@ -132,7 +124,7 @@ namespace Microsoft.Phone.UserData
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 if (SearchCompleted != null)
-                    SearchCompleted(this, new ContactsSearchEventArgs(results, filter, state));
+                    SearchCompleted(this, new ContactsSearchEventArgs(results));
             });
         }
     }

@@ -33,20 +33,14 @@ namespace System.Windows.Media
     {
         public SolidColorBrush(Color color)
         {
-            Color = color;
         }
-
-        public Color Color { get; set; }
     }
 
     public class FontFamily
     {
         public FontFamily(string familyName)
         {
-            Source = familyName;
         }
-
-        public string Source { get; private set; }
     }
 
     public class Transform
@@ -68,9 +62,7 @@ namespace System.Windows.Media.Imaging
 {
     public enum BitmapCreateOptions
     {
-        None,
-        DelayCreation,
-        BackgroundCreation
+        None
     }
 
     public class BitmapSource : ImageSource
@@ -93,7 +85,6 @@ namespace System.Windows.Media.Imaging
         /// </summary>
         public BitmapImage(Uri uriSource)
         {
-            UriSource = uriSource;
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 var path = Path.Combine(AppContext.BaseDirectory, uriSource.OriginalString.TrimStart('/'));
@@ -103,11 +94,10 @@ namespace System.Windows.Media.Imaging
                         ImageOpened(this, new RoutedEventArgs());
                 }
                 else if (ImageFailed != null)
-                    ImageFailed(this, new ExceptionRoutedEventArgs { ErrorException = new FileNotFoundException(path) });
+                    ImageFailed(this, new ExceptionRoutedEventArgs());
             });
         }
 
-        public Uri UriSource { get; private set; }
         public BitmapCreateOptions CreateOptions { get; set; }
 
         public event EventHandler<RoutedEventArgs> ImageOpened;
@@ -118,12 +108,7 @@ namespace System.Windows.Media.Imaging
     {
         public WriteableBitmap(int pixelWidth, int pixelHeight)
         {
-            PixelWidth = pixelWidth;
-            PixelHeight = pixelHeight;
         }
-
-        public int PixelWidth { get; private set; }
-        public int PixelHeight { get; private set; }
 
         public void Render(UIElement element, Transform transform)
         {

@@ -19,7 +19,6 @@ namespace System.Windows
 
     public class ExceptionRoutedEventArgs : RoutedEventArgs
     {
-        public Exception ErrorException { get; internal set; }
     }
 
     public enum Visibility
@@ -63,10 +62,7 @@ namespace System.Windows
     {
         public PropertyPath(string path)
         {
-            Path = path;
         }
-
-        public string Path { get; private set; }
     }
 
     public class DependencyObject
@@ -183,7 +179,7 @@ namespace System.Windows
         public static StreamResourceInfo GetResourceStream(Uri uriResource)
         {
             var path = Path.Combine(AppContext.BaseDirectory, uriResource.OriginalString.TrimStart('/'));
-            return File.Exists(path) ? new StreamResourceInfo(File.OpenRead(path), null) : null;
+            return File.Exists(path) ? new StreamResourceInfo(File.OpenRead(path)) : null;
         }
     }
 
@@ -225,13 +221,11 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType)
+        public StreamResourceInfo(Stream stream)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
     }
 }

@@ -26,12 +26,7 @@ namespace Microsoft.Phone.Controls
     {
         public Transition(UIElement element, Storyboard storyboard)
         {
-            Element = element;
-            Storyboard = storyboard;
         }
-
-        public UIElement Element { get; private set; }
-        public Storyboard Storyboard { get; private set; }
 
         public void Begin()
         {
