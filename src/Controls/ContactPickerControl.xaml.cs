@@ -20,8 +20,9 @@ namespace metrOWE.Controls
 
             this.Visibility = System.Windows.Visibility.Collapsed;
 
+            // The root visual is not set yet while the first page is being built.
             var root = Application.Current.RootVisual as PhoneApplicationFrame;
-            var page = root.Content as PhoneApplicationPage;
+            var page = root == null ? null : root.Content as PhoneApplicationPage;
 
 
             _model = new ContactPickerViewModel();
@@ -94,6 +95,8 @@ namespace metrOWE.Controls
                 {
                     OnSelected(this, new ContactPickerEventArgs() { Contact = selectedItem.Contact });
                     Close();
+                    // Cleared so the same contact can be picked again on a later show.
+                    lstMain.SelectedItem = null;
                 }
             }
         }

@@ -148,7 +148,8 @@ namespace metrOWE.Helpers
             {
                 // Deletes again even when reading failed, so an unreadable report does not stay in
                 // the store.
-                SafeDeleteFile(IsolatedStorageFile.GetUserStoreForApplication());
+                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                    SafeDeleteFile(store);
             }
 
             return isNewException;

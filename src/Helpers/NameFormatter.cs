@@ -7,12 +7,12 @@ namespace metrOWE.Helpers
     public static class NameFormatter
     {
         /// <summary>
-        /// "Ann Marie Lee" gives "Ann L.". A single word comes back unchanged. It splits on single
-        /// spaces only, and name must not be null.
+        /// "Ann Marie Lee" gives "Ann L.". A single word comes back unchanged. Empty parts from extra
+        /// spaces are skipped, and name must not be null.
         /// </summary>
         public static String ShortName(this String name)
         {
-            var nameParts = name.Split(' ');
+            var nameParts = name.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (nameParts == null || nameParts.Count() <= 1)
             {
                 return name;

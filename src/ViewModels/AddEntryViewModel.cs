@@ -133,6 +133,7 @@ namespace metrOWE.ViewModels
                     {
                         MemoryStream ms = new MemoryStream();
                         picture.CopyTo(ms);
+                        picture.Dispose();
 
                         var picData = ms.ToArray();
 
@@ -197,7 +198,7 @@ namespace metrOWE.ViewModels
 
         /// <summary>
         /// When the person exists, the contact search completion handler ends the loader started
-        /// here.
+        /// here; otherwise it ends at once.
         /// </summary>
         public void AddPerson(int personId)
         {
@@ -213,6 +214,10 @@ namespace metrOWE.ViewModels
                     contacts.SearchCompleted += contacts_SearchCompleted;
                     // Contacts are matched by display name, and only the first result is used.
                     contacts.SearchAsync(person.DisplayName, FilterKind.DisplayName, null);
+                }
+                else
+                {
+                    EndLoader();
                 }
             }
         }
@@ -232,6 +237,8 @@ namespace metrOWE.ViewModels
         {
             Contacts.Remove(contact);
             NotifyPropertyChanged("Contacts");
+            NotifyPropertyChanged("ContactsListVisibility");
+            NotifyPropertyChanged("NoContactsVisibility");
         }
     }
 }

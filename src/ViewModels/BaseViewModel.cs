@@ -4,6 +4,7 @@ using metrOWE.Data;
 using metrOWE.Data.Model;
 using metrOWE.Helpers;
 using metrOWE.Phone;
+using System;
 using System.Windows;
 using System.Windows.Media;
 
@@ -51,9 +52,8 @@ namespace metrOWE.ViewModels
         {
             get
             {
-                // Zero is not greater than 0, so an even balance is labelled "you owe:" while
-                // BalanceBrush shows it in the positive colour.
-                if (Balance > 0)
+                // An even balance counts as positive, as in BalanceBrush.
+                if (Balance >= 0)
                 {
                     return "owed to you:";
                 }
@@ -96,11 +96,19 @@ namespace metrOWE.ViewModels
             State = PhoneState.Instance;
             Page = page;
             this.Balance = State.CurrentBalance;
-            // Keeps Balance in step with every later balance update. The handler is never removed,
-            // so the shared state keeps this view model alive.
-            State.OnBalanceUpdate += (s, e)=>{
-                this.Balance = State.CurrentBalance;
+            // Keeps Balance in step with every later balance update. The handler holds this view
+            // model weakly and removes itself once the view model is gone, so the shared state does
+            // not keep every page alive.
+            var model = new WeakReference(this);
+            EventHandler update = null;
+            update = (s, e)=>{
+                var target = model.Target as BaseViewModel;
+                if (target == null)
+                    DispatcherHelper.SafeDispatch(() => PhoneState.Instance.OnBalanceUpdate -= update);
+                else
+                    target.Balance = target.State.CurrentBalance;
             };
+            State.OnBalanceUpdate += update;
         }
 
         public void StartLoader(string text = "loading")

@@ -53,11 +53,17 @@ namespace metrOWE.ViewModels
         {
             _entryId = entryId;
             StartLoader();
-            await TaskEx.Run(() =>
+            try
             {
-                loadFromDB();
-            });
-            EndLoader();
+                await TaskEx.Run(() =>
+                {
+                    loadFromDB();
+                });
+            }
+            finally
+            {
+                EndLoader();
+            }
         }
 
         private void loadFromDB()
@@ -73,8 +79,8 @@ namespace metrOWE.ViewModels
                 _entry = db.Entries.SingleOrDefault(e => e.EntryID == _entryId);
                 if(_entry == null)
                 {
-                    // Reaches LoadData's caller as a faulted task; the loader stays shown because
-                    // EndLoader is skipped.
+                    // Reaches LoadData's caller as a faulted task, after LoadData has ended the
+                    // loader.
                     throw new ArgumentNullException("Entry Not Found");
                 }
                 this.EntryInfo = new EntryInfoViewModel(_entry, PositiveBrush, NegativeBrush);

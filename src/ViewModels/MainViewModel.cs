@@ -166,9 +166,8 @@ namespace metrOWE.ViewModels
 		        {
 		            using (var db = State.GetDB())
 		            {
-		                // Every entry of this person is included, even ones already completed, so
-		                // their CompletedDate is overwritten with the current time.
-		                var entries = from e in db.Entries where e.PersonID == personId select e;
+		                // Only open entries, so entries paid earlier keep their CompletedDate.
+		                var entries = from e in db.Entries where e.PersonID == personId && !e.IsCompleted select e;
 
 		                foreach (var entry in entries)
 		                {

@@ -21,8 +21,8 @@ namespace metrOWE.ViewModels
 
             if (PropertyChanged != null)
             {
-                // The handler is read again when the delegate runs, not when it is queued.
-                if(call == null) call = delegate { PropertyChanged(this, new PropertyChangedEventArgs(info)); };
+                // The handler is read again when the delegate runs, and may have been removed by then.
+                if(call == null) call = delegate { var handler = PropertyChanged; if (handler != null) handler(this, new PropertyChangedEventArgs(info)); };
 
                 DispatcherHelper.SafeDispatch(call);
             }

@@ -80,8 +80,8 @@ namespace metrOWE.ViewModels
         {
             get
             {
-                // A zero balance falls through to "you owe".
-                if (getTotal(false) > 0)
+                // A zero balance counts as positive, as in PersonBalanceBrush.
+                if (getTotal(false) >= 0)
                 {
                     return  FirstName + " owes you";
                 }
@@ -271,10 +271,9 @@ namespace metrOWE.ViewModels
         {
             using(var db = State.GetDB())
             {
-                // Entries that are already completed are included, so their CompletedDate is reset
-                // to now.
+                // Only open entries, so entries paid earlier keep their CompletedDate.
                 var entries = from e in db.Entries
-                              where e.PersonID == this._personId
+                              where e.PersonID == this._personId && !e.IsCompleted
                               select e; //This is the query
 
                 foreach (var entry in entries) //executes query here

@@ -189,6 +189,7 @@ namespace metrOWE.Views
 
                 // Removes the "pay all" button, which must be at index 1 of the app bar buttons.
                 this.ApplicationBar.Buttons.RemoveAt(1);
+                _addedPay = false;
 
                 AppEventsClient.Current.Fire("paid", false, true);
 

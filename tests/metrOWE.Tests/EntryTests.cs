@@ -1,9 +1,12 @@
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using metrOWE;
+using metrOWE.Phone;
 using metrOWE.ViewModels;
 using metrOWE.Views;
+using Microsoft.Phone.UserData;
 using StandIn;
 using Xunit;
 
@@ -17,16 +20,17 @@ namespace Tests
             PhoneApp.LaunchFresh();
             PhoneApp.Contact("Ann Lee", "ann@example.com").Picture = new byte[] { 1, 2, 3 };
             PhoneApp.Contact("Bob Roe");
+            Phone.Contacts.Add(new Contact { CompleteName = new CompleteName { FirstName = "Cy", LastName = "" } });
 
-            PhoneApp.AddEntry("12.50", true, "Ann Lee", "Bob Roe");
+            PhoneApp.AddEntry("12.50", true, "Ann Lee", "Bob Roe", "Cy ");
 
             Assert.IsType<MainPage>(PhoneApp.Page);
-            Assert.Equal(2, PhoneApp.Main.Entries.Count);
-            Assert.Equal(new[] { "Ann L.", "Bob R." }, PhoneApp.Main.GroupedEntries.Select(g => g.DisplayName));
+            Assert.Equal(3, PhoneApp.Main.Entries.Count);
+            Assert.Equal(new[] { "Ann L.", "Bob R.", "Cy " }, PhoneApp.Main.GroupedEntries.Select(g => g.DisplayName));
             Assert.NotNull(PhoneApp.Main.GroupedEntries[0].Image);
             Assert.Null(PhoneApp.Main.GroupedEntries[1].Image);
             Assert.Equal("owed to you:", PhoneApp.Main.BalanceLabel);
-            Assert.Equal("$25.00", PhoneApp.Main.BalanceDisplay);
+            Assert.Equal("$37.50", PhoneApp.Main.BalanceDisplay);
         }
 
         [Fact]
@@ -58,6 +62,11 @@ namespace Tests
             Phone.Tap(PhoneApp.Bar("cancel"));
             Assert.IsType<MainPage>(PhoneApp.Page);
             Assert.Empty(PhoneApp.Main.Entries);
+
+            // Back from a tombstone, the add-entry page is built before the frame is shown.
+            Phone.Launch(typeof(App).Assembly, "/Views/AddEntry.xaml");
+            PhoneApp.Pick("Ann Lee");
+            Assert.Equal("Ann Lee", ((AddEntryViewModel)PhoneApp.Page.DataContext).Contacts.Single().DisplayName);
         }
 
         [Fact]
@@ -101,6 +110,21 @@ namespace Tests
             Assert.Single(PhoneApp.Main.Entries);
             Assert.Equal("you owe:", PhoneApp.Main.BalanceLabel);
             Assert.Equal("-$10.00", PhoneApp.Main.BalanceDisplay);
+
+            // A page that was left no longer listens for the balance once it is gone.
+            var listeners = BalanceListeners();
+            Phone.Do(() => PhoneApp.Find<ListBox>("entryList").SelectedItem = PhoneApp.Main.Entries[0]);
+            Phone.Back();
+            Assert.Equal(listeners, BalanceListeners());
+        }
+
+        private static int BalanceListeners()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Phone.Do(() => PhoneState.Instance.UpdateBalance());
+            Phone.Do(() => { });
+            return PhoneState.Instance.OnBalanceUpdate.GetInvocationList().Length;
         }
 
         [Fact]
@@ -108,6 +132,10 @@ namespace Tests
         {
             PhoneApp.LaunchFresh();
             PhoneApp.Contact("Ann Lee");
+            PhoneApp.AddEntry("3", true, "Ann Lee");
+            var paidId = PhoneApp.Main.Entries[0].Id;
+            Phone.Hold(PhoneApp.Main.Entries[0], "paid");
+            var paidDate = PhoneApp.CompletedDate(paidId);
             PhoneApp.AddEntry("8", true, "Ann Lee");
             var entry = PhoneApp.Main.Entries[0];
 
@@ -121,6 +149,8 @@ namespace Tests
             Phone.Hold(PhoneApp.Main.GroupedEntries[0], "pay all");
             Assert.Empty(PhoneApp.Main.Entries);
             Assert.Equal("$0.00", PhoneApp.Main.BalanceDisplay);
+            Assert.NotNull(PhoneApp.CompletedDate(entry.Id));
+            Assert.Equal(paidDate, PhoneApp.CompletedDate(paidId));
 
             PhoneApp.AddEntry("4", true, "Ann Lee");
             Phone.Hold(PhoneApp.Main.Entries[0], "delete");

@@ -104,7 +104,9 @@ namespace Tests
 
             Phone.Tap(PhoneApp.Bar("email reminder"));
             Assert.Contains(" • -$10.00 for no description", Phone.Screen.Last());
+            var paidId = model.Entries[1].Id;
             Phone.Hold(model.Entries[1], "paid");
+            var paidDate = PhoneApp.CompletedDate(paidId);
             Assert.Equal("you owe Ann", model.PersonBalanceLabel);
             Phone.Do(() => PhoneApp.Find<ListBox>("entryList").SelectedItem = model.Entries[0]);
             Assert.IsType<EntryView>(PhoneApp.Page);
@@ -113,6 +115,7 @@ namespace Tests
             Phone.Tap(PhoneApp.Bar("pay all"));
             Assert.Contains("toast: All Paid | Well done!", Phone.Screen);
             Assert.Equal("$0.00", model.PersonBalanceDisplay);
+            Assert.Equal(paidDate, PhoneApp.CompletedDate(paidId));
             Assert.Throws<InvalidOperationException>(() => PhoneApp.Bar("pay all"));
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
@@ -7,6 +8,7 @@ using Microsoft.Phone.Shell;
 using Microsoft.Phone.UserData;
 using metrOWE.Controls;
 using metrOWE;
+using metrOWE.Data;
 using metrOWE.ViewModels;
 using StandIn;
 using Xunit;
@@ -97,6 +99,12 @@ namespace Tests
             foreach (var person in people)
                 Pick(person);
             Phone.Tap(Bar("save"));
+        }
+
+        public static DateTime? CompletedDate(int entryId)
+        {
+            using (var db = new DBContext())
+                return db.Entries.Single(e => e.EntryID == entryId).CompletedDate;
         }
 
         public static int Count(string start)

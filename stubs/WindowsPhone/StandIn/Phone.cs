@@ -57,20 +57,26 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Creates the app's Application, raises Launching and navigates to the manifest's default page.
+        /// Creates the app's Application, raises Launching and navigates to the manifest's default page. Given a
+        /// page, it is a tombstoned app coming back instead: Activated is raised and that page is the first one.
         /// </summary>
-        public static void Launch(Assembly app)
+        public static void Launch(Assembly app, string page = null)
         {
             _crash = null;
             Prompts.Clear();
             Do(() =>
             {
                 var application = XamlLoader.Create(app, "App.xaml");
-                PhoneApplicationService.Current.RaiseLaunching();
-                var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"));
-                var page = (string)manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask").Attribute("NavigationPage");
+                if (page == null)
+                {
+                    PhoneApplicationService.Current.RaiseLaunching();
+                    var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"));
+                    page = "/" + (string)manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask").Attribute("NavigationPage");
+                }
+                else
+                    PhoneApplicationService.Current.RaiseActivated();
                 var frame = (PhoneApplicationFrame)application.GetType().GetProperty("RootFrame").GetValue(application);
-                frame.Navigate(new Uri("/" + page, UriKind.Relative));
+                frame.Navigate(new Uri(page, UriKind.Relative));
             });
         }
 
