@@ -123,7 +123,6 @@ namespace Tests
             GC.Collect();
             GC.WaitForPendingFinalizers();
             Phone.Do(() => PhoneState.Instance.UpdateBalance());
-            Phone.Do(() => { });
             return PhoneState.Instance.OnBalanceUpdate.GetInvocationList().Length;
         }
 

@@ -74,7 +74,9 @@ namespace StandIn
                     page = "/" + (string)manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask").Attribute("NavigationPage");
                 }
                 else
+                {
                     PhoneApplicationService.Current.RaiseActivated();
+                }
                 var frame = (PhoneApplicationFrame)application.GetType().GetProperty("RootFrame").GetValue(application);
                 frame.Navigate(new Uri(page, UriKind.Relative));
             });
