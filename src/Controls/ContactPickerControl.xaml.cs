@@ -20,11 +20,6 @@ namespace metrOWE.Controls
 
             this.Visibility = System.Windows.Visibility.Collapsed;
 
-            // The root visual is not set yet while the first page is being built.
-            var root = Application.Current.RootVisual as PhoneApplicationFrame;
-            var page = root == null ? null : root.Content as PhoneApplicationPage;
-
-
             _model = new ContactPickerViewModel();
             LayoutRoot.DataContext = _model;
             

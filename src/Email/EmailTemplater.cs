@@ -12,8 +12,6 @@ namespace metrOWE.Email
         {
             string body = "";
 
-            var formattedDateCreated = created;
-
             // The sign is dropped because isOwed already sets the direction of the wording.
             amount = amount.Replace("-", "");
 
@@ -24,11 +22,11 @@ namespace metrOWE.Email
 
             if (isOwed)
             {
-                body = string.Format("Just a quick reminder I owe you {0} for {1} from {2}. I haven't forgotten and will get it to you soon!", amount, description, formattedDateCreated);
+                body = string.Format("Just a quick reminder I owe you {0} for {1} from {2}. I haven't forgotten and will get it to you soon!", amount, description, created);
             }
             else
             {
-                body = string.Format("Just a quick reminder you owe me {0} for {1} from {2}", amount, description, formattedDateCreated);
+                body = string.Format("Just a quick reminder you owe me {0} for {1} from {2}", amount, description, created);
             }
 
             var template = "Hey {0},\r\n\r\n{1}\r\n\r\nSent from METROWE app for Windows Phone.";

@@ -41,8 +41,6 @@ namespace metrOWE.Helpers
                                 isNY = true;
 
                                 line = line.Substring(indexOfPlatform + 20);
-
-                                int indexOfEndQuote = line.IndexOf("\"");
                             }
                         }
 

@@ -72,9 +72,7 @@ namespace metrOWE.Phone
 
         public DBContext GetDB()
         {
-            DBContext db = new DBContext();
-            return db;
-
+            return new DBContext();
         }
 
         /// <summary>
@@ -82,7 +80,6 @@ namespace metrOWE.Phone
         /// </summary>
         public async void UpdateBalance(bool notify = true)
         {
-            var orignalBalance = this.CurrentBalance;
             await TaskEx.Run(() =>
             {
                 using (DBContext db = new DBContext())

@@ -135,10 +135,8 @@ namespace metrOWE.ViewModels
                         picture.CopyTo(ms);
                         picture.Dispose();
 
-                        var picData = ms.ToArray();
-
                         dbEntry.HasImage = true;
-                        dbEntry.Image = picData;
+                        dbEntry.Image = ms.ToArray();
                     }
 
                     db.Add(dbEntry);

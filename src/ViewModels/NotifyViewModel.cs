@@ -17,12 +17,10 @@ namespace metrOWE.ViewModels
         /// </summary>
         protected void NotifyPropertyChanged(String info)
         {
-            Action call = null;
-
             if (PropertyChanged != null)
             {
                 // The handler is read again when the delegate runs, and may have been removed by then.
-                if(call == null) call = delegate { var handler = PropertyChanged; if (handler != null) handler(this, new PropertyChangedEventArgs(info)); };
+                Action call = delegate { var handler = PropertyChanged; if (handler != null) handler(this, new PropertyChangedEventArgs(info)); };
 
                 DispatcherHelper.SafeDispatch(call);
             }

@@ -96,9 +96,7 @@ namespace metrOWE.ViewModels
         {
             get
             {
-                double total = getTotal(false);
-                string balance = MoneyFormatter.Format(total);
-                return balance;
+                return MoneyFormatter.Format(getTotal(false));
             }
         }
         public double PersonBalance
