@@ -118,12 +118,12 @@ namespace metrOWE.Helpers
                         // the UI thread.
                         sendButton.Click += (s, a) => DispatcherHelper.SafeDispatch(()=>
                         {
-                            var wcTask = new EmailComposeTask();
-                            wcTask.To = "bugreports@metrowe-support.example";
-                            wcTask.Subject = "Bug Report for Metrowe";
+                            var emailTask = new EmailComposeTask();
+                            emailTask.To = "bugreports@metrowe-support.example";
+                            emailTask.Subject = "Bug Report for Metrowe";
                             // The body is the raw report text, exactly as it was written.
-                            wcTask.Body = contents;
-                            wcTask.Show();
+                            emailTask.Body = contents;
+                            emailTask.Show();
                         });
                     cancelButton.Click += (s, a) => DispatcherHelper.SafeDispatch(()=>mp.Hide());
                     // Clears the default buttons so that only Send and Cancel are offered.

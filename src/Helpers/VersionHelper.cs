@@ -24,7 +24,7 @@ namespace metrOWE.Helpers
             {
                 using (StreamReader reader = new StreamReader(info.Stream))
                 {
-                    bool isNY = false;
+                    bool isPlatformSkipped = false;
                     while (!reader.EndOfStream)
                     {
                         var line = reader.ReadLine();
@@ -32,13 +32,13 @@ namespace metrOWE.Helpers
                         // Only the first AppPlatformVersion attribute is skipped. The 20
                         // characters cut are the length of its name, equals sign and quote, so the
                         // later search for Version=" does not match inside it.
-                        if (!isNY)
+                        if (!isPlatformSkipped)
                         {
                             int indexOfPlatform = line.IndexOf("AppPlatformVersion=\"", StringComparison.InvariantCulture);
 
                             if (indexOfPlatform >= 0)
                             {
-                                isNY = true;
+                                isPlatformSkipped = true;
 
                                 line = line.Substring(indexOfPlatform + 20);
                             }

@@ -103,17 +103,17 @@ namespace metrOWE.Phone
                                 orderby balance descending
                                 select new { Person = personGroup.FirstOrDefault().Person, Balance = balance };
                     
-                    var topPeeps = new List<KeyValuePair<String, double>>();
+                    var topPeople = new List<KeyValuePair<String, double>>();
                     // Only as many people as the tile has room for.
                     foreach(var person in query.Take((int)TileGenerator.TotalPeople))
                     {
-                        topPeeps.Add(new KeyValuePair<String, double>(person.Person.DisplayName, person.Balance));
+                        topPeople.Add(new KeyValuePair<String, double>(person.Person.DisplayName, person.Balance));
                     }
 
                     // A tile failure is swallowed so the balance event is still raised.
                     try
                     {
-                        TileGenerator.Generate(CurrentBalance, topPeeps);
+                        TileGenerator.Generate(CurrentBalance, topPeople);
                     }
                     catch { }
 

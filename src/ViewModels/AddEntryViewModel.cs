@@ -110,15 +110,15 @@ namespace metrOWE.ViewModels
                 // The hash code is the key stored in HashID and matched against existing people.
                 int contactHash = c.GetHashCode();
 
-                var dbEntry = db.People.FirstOrDefault(p => p.HashID == contactHash);
+                var person = db.People.FirstOrDefault(p => p.HashID == contactHash);
 
-                if (dbEntry == null)
+                if (person == null)
                 {
                     var email = c.EmailAddresses.FirstOrDefault();
 
                     // DisplayName falls back to first plus last name; Email is the first listed
                     // address, or null if there is none.
-                    dbEntry = new Person
+                    person = new Person
                                 {
                                     DisplayName = c.DisplayName ?? c.CompleteName.FirstName + " " + c.CompleteName.LastName,
                                     Email = email == null ? null : email.EmailAddress,
@@ -135,29 +135,29 @@ namespace metrOWE.ViewModels
                         picture.CopyTo(ms);
                         picture.Dispose();
 
-                        dbEntry.HasImage = true;
-                        dbEntry.Image = ms.ToArray();
+                        person.HasImage = true;
+                        person.Image = ms.ToArray();
                     }
 
-                    db.Add(dbEntry);
+                    db.Add(person);
                 }
 
                 // IsOwed is true for a borrow. New entries always start not completed.
-                var dbEv = new Entry
+                var entry = new Entry
                 {
                     Amount = Math.Abs(Amount),
                     CreatedDate = DateTime.Now,
                     IsOwed = IsBorrow,
-                    Person = dbEntry,
+                    Person = person,
                     IsCompleted = false,
                     EntryDescription = _entryDescription
                 };
 
-                db.Add(dbEv);
+                db.Add(entry);
            
                 db.SubmitChanges();
 
-                return dbEv;
+                return entry;
             }
           
         }

@@ -97,8 +97,8 @@ namespace metrOWE.ViewModels
         {
             using (DBContext db = State.GetDB())
             {
-                var test = db.People.ToList();
-                var groups = from p in test
+                var people = db.People.ToList();
+                var groups = from p in people
                              group p by convertToGroupHeader(p.DisplayName) into g
                              select new Group<PersonWithImage>(g.Key.ToString(), (from c in g
                                                                                   select new PersonWithImage(c)).ToList());

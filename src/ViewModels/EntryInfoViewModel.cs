@@ -142,7 +142,7 @@ namespace metrOWE.ViewModels
             }
         }
 
-        public Visibility CompletedVisiblility
+        public Visibility CompletedVisibility
         {
             get { return IsCompleted ? Visibility.Visible : Visibility.Collapsed; }
         }
