@@ -105,7 +105,7 @@ namespace metrOWE.Phone
                     
                     var topPeople = new List<KeyValuePair<String, double>>();
                     // Only as many people as the tile has room for.
-                    foreach(var person in query.Take((int)TileGenerator.TotalPeople))
+                    foreach(var person in query.Take(TileGenerator.TotalPeople))
                     {
                         topPeople.Add(new KeyValuePair<String, double>(person.Person.DisplayName, person.Balance));
                     }

@@ -33,7 +33,7 @@ namespace metrOWE.Tile
         /// <summary>
         /// How many people the back of the tile has rows for.
         /// </summary>
-        public static double TotalPeople = 3;
+        public static int TotalPeople = 3;
 
         public static void Generate(double balance, List<KeyValuePair<string, double>> topPeople)
         {
@@ -54,15 +54,15 @@ namespace metrOWE.Tile
                 var fistImg = new Image()
                 {
                     Source = fistImage,
-                    Width = 173,
-                    Height = 173
+                    Width = _tileSize.Width,
+                    Height = _tileSize.Height
                 };
 
                 var whiteRect = new Rectangle()
                 {
                     Width = _tileSize.Width,
                     Height = _tileSize.Height,
-                    Fill = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255))
+                    Fill = _whiteBrush
                 };
 
                 var greyRect = new Rectangle()
@@ -95,11 +95,11 @@ namespace metrOWE.Tile
 
                 if (isCredit)
                 {
-                    balRect.Fill = new SolidColorBrush(Color.FromArgb(190, 51, 153, 51));
+                    balRect.Fill = _greenBrush;
                 }
                 else
                 {
-                    balRect.Fill = new SolidColorBrush(Color.FromArgb(190, 229, 20, 0));
+                    balRect.Fill = _redBrush;
                 }
 
                 var pathFront = "/Shared/ShellContent/tile_front.jpg";
@@ -126,8 +126,8 @@ namespace metrOWE.Tile
                     {
                         // The badge is right-aligned: X = 173 - width. For example, text 60 wide
                         // gives a rect 72 wide at X = 101, with the text at 107.
-                        bmpFront.Render(balRect, new TranslateTransform { X = 173 - balRect.Width, Y = 0 });
-                        bmpFront.Render(balText, new TranslateTransform { X = 173 - balRect.Width + 6, Y = 0 });
+                        bmpFront.Render(balRect, new TranslateTransform { X = _tileSize.Width - balRect.Width, Y = 0 });
+                        bmpFront.Render(balText, new TranslateTransform { X = _tileSize.Width - balRect.Width + 6, Y = 0 });
                     }
 
                     //save front background
@@ -136,7 +136,7 @@ namespace metrOWE.Tile
                     // SaveJpeg reads it.
                     bmpFront.Invalidate();
                     // Quality 100, saved at the 173x173 tile size.
-                    bmpFront.SaveJpeg(fileFront, 173, 173, 0, 100);
+                    bmpFront.SaveJpeg(fileFront, (int)_tileSize.Width, (int)_tileSize.Height, 0, 100);
                     fileFront.Close();
 
                     //show new background
@@ -187,7 +187,7 @@ namespace metrOWE.Tile
                         //save back background
                         IsolatedStorageFileStream fileBack = file.CreateFile(pathBack);
                         bmpBack.Invalidate();
-                        bmpBack.SaveJpeg(fileBack, 173, 173, 0, 100);
+                        bmpBack.SaveJpeg(fileBack, (int)_tileSize.Width, (int)_tileSize.Height, 0, 100);
                         fileBack.Close();
 
                         //show new background

@@ -19,7 +19,7 @@ namespace metrOWE.ViewModels
     /// Backs the add-entry page. Saving writes one Entry per selected contact, all with the same
     /// amount, description and direction.
     /// </summary>
-    public class AddEntryViewModel : metrOWE.ViewModels.BaseViewModel
+    public class AddEntryViewModel : BaseViewModel
     {
         private bool _isBorrow;
         /// <summary>
